@@ -56,7 +56,7 @@ namespace KAcPamafServer
         {
             Registrar("ProgramLogin", pDataIN);
             pDataOUT = new object[0];
-            if (pDataIN == null || pDataIN.Length == 0 || string.IsNullOrEmpty(pDataIN[0] as string))
+            if (pDataIN.Length == 0 || string.IsNullOrEmpty(pDataIN[0] as string))
             {
                 pStError = "Usuario vacío: ingrese el usuario";
                 return 1;
