@@ -19,7 +19,7 @@ namespace KAcPamafServer
         public static ServiceHost Abrir(int puerto)
         {
             ServiceHost host = new ServiceHost(typeof(ServidorKAcPamaf));
-            host.AddServiceEndpoint(typeof(IKAcPamafWCF), new NetTcpBinding(SecurityMode.None),
+            host.AddServiceEndpoint(typeof(IKAcPamafWCF), new NetTcpBinding(SecurityMode.Transport),
                 "net.tcp://localhost:" + puerto + "/KAcPamafWCF");
             host.Open();
             return host;
