@@ -8,7 +8,7 @@ namespace KAcPamafBD
     [ComVisible(true)]
     public interface IKAcPamaf
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string pStServidor, string pStPuerto);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();
@@ -31,7 +31,7 @@ namespace KAcPamafBD
 
         //variables globales
         object g_data_in, g_data_out;
-        string g_Txterror, g_valueA, g_valueB;
+        string g_Txterror, g_servidor, g_puerto;
 
         public KAcPamaf()
         {
@@ -39,7 +39,7 @@ namespace KAcPamafBD
 
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_servidor, g_puerto);
             int ok = this.ProgramLogin(g_data_in, out g_data_out, out g_Txterror);
             if (ok == 1)
                 throw new COMException(g_Txterror);
@@ -284,11 +284,11 @@ namespace KAcPamafBD
             }
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string pStServidor, string pStPuerto)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            com = new ServiceWrapper<ServiceReference.IKAcPamafWCF>(valueA, valueB).Channel;
+            g_servidor = pStServidor;
+            g_puerto = pStPuerto;
+            com = new ServiceWrapper<ServiceReference.IKAcPamafWCF>(pStServidor, pStPuerto).Channel;
         }
 
         public int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError)

@@ -9,10 +9,10 @@ namespace KactusDiscovery
     {
         public T Channel { get; private set; }
 
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string servidor, string puerto)
         {
             ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.Transport),
-                new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/KAcPamafWCF"));
+                new EndpointAddress("net.tcp://" + servidor + ":" + puerto + "/KAcPamafWCF"));
             Channel = factory.CreateChannel();
         }
     }
