@@ -441,8 +441,7 @@ namespace KAcPamafBD
             try
             {
                 object[] pDataIn = (object[])pDataIN;
-                var recOk = com.GenerarRMT(pDataIn);
-                return recOk;
+                return com.GenerarRMT(pDataIn);
             }
             catch (System.ServiceModel.FaultException fex)
             {
